@@ -280,7 +280,7 @@ internal static class SelfTests
     {
         using var module = ModuleDefinition.CreateModule(companion ? "OffsetHospital" : "Assembly-CSharp", ModuleKind.Dll);
         // Fixed MVIDs keep the fixture bytes stable between runs; the companion value is the one
-        // checked on line 54.
+        // checked by "companion identity retained".
         module.Mvid = new Guid(companion ? "72626145-036e-4ab2-97c0-cfa23829d1b1" : "76ef7855-b93d-4431-91d9-b35066335a45");
         module.Assembly.Name.Version = new Version(1, 1, 0, 0);
         var mustCall = new TypeDefinition("TH20", "MustCallDestroy", TypeAttributes.Public, module.TypeSystem.Object);
@@ -316,7 +316,8 @@ internal static class SelfTests
             var quitReturn = Instruction.Create(OpCodes.Ret);
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldarg_0));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldfld, field));
-            // Both branches share one Ret target, which the test on line 48 relies on.
+            // Both branches share one Ret target, which the check "null and denied-quit branches
+            // bypass both shutdown and destroy" relies on.
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Brfalse_S, quitReturn));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldarg_0));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldfld, field));

@@ -21,49 +21,49 @@ internal static class SelfTests
     {
         var original = Fixture(false);
         var companion = Fixture(true);
-        var patched = Program.Patch(original, companion, out var gameIdentity, out var companionIdentity);
+        var patched = Program.Patch(original, companion, out var patchedMvid, out var companionMvid);
         using (var after = ModuleDefinition.ReadModule(new MemoryStream(patched)))
         {
-            var update = after.GetType("TH20.MainScript").Methods.Single(m => m.Name == "Update").Body.Instructions;
+            var updateBody = after.GetType("TH20.MainScript").Methods.Single(m => m.Name == "Update").Body.Instructions;
             // Three hook instructions (ldarg.0, ldfld _app, call Tick) plus the fixture's single
             // Ret give four.
-            Check(update.Count == 4, "Update keeps its original return after three hook instructions");
-            Check(update[0].OpCode == OpCodes.Ldarg_0 && update[1].OpCode == OpCodes.Ldfld &&
-                update[2].OpCode == OpCodes.Call && update[3].OpCode == OpCodes.Ret,
+            Check(updateBody.Count == 4, "Update keeps its original return after three hook instructions");
+            Check(updateBody[0].OpCode == OpCodes.Ldarg_0 && updateBody[1].OpCode == OpCodes.Ldfld &&
+                updateBody[2].OpCode == OpCodes.Call && updateBody[3].OpCode == OpCodes.Ret,
                 "hook runs on the original update call");
-            Check(((MethodReference)update[2].Operand).FullName == "System.Void OffsetHospital.Mod::Tick(TH20.App)", "exact typed entry point");
+            Check(((MethodReference)updateBody[2].Operand).FullName == "System.Void OffsetHospital.Mod::Tick(TH20.App)", "exact typed entry point");
             var quitBody = after.GetType("TH20.MainScript").Methods.Single(m => m.Name == "OnApplicationQuit").Body.Instructions;
-            var shutdown = quitBody.ToList().FindIndex(instruction =>
+            var shutdownIndex = quitBody.ToList().FindIndex(instruction =>
                 instruction.OpCode == OpCodes.Call && instruction.Operand is MethodReference method &&
                 method.FullName == "System.Void OffsetHospital.Mod::Shutdown()");
             // Index 0 is not allowed: Shutdown must come after the null and ShouldQuitNow guards,
             // not at method entry.
-            Check(shutdown > 0 && quitBody[0].OpCode == OpCodes.Ldarg_0,
+            Check(shutdownIndex > 0 && quitBody[0].OpCode == OpCodes.Ldarg_0,
                 "shutdown is not inserted at unguarded quit entry");
             // The Ldfld before Shutdown loads the App receiver that the following Callvirt uses.
             // Shutdown takes no arguments, so it sits between them without disturbing the stack.
-            Check(quitBody[shutdown - 1].OpCode == OpCodes.Ldfld &&
-                quitBody[shutdown + 1].OpCode == OpCodes.Callvirt &&
-                ((MethodReference)quitBody[shutdown + 1].Operand).FullName == "System.Void TH20.MustCallDestroy::Destroy()",
+            Check(quitBody[shutdownIndex - 1].OpCode == OpCodes.Ldfld &&
+                quitBody[shutdownIndex + 1].OpCode == OpCodes.Callvirt &&
+                ((MethodReference)quitBody[shutdownIndex + 1].Operand).FullName == "System.Void TH20.MustCallDestroy::Destroy()",
                 "no-argument shutdown preserves the App receiver before native virtual destruction");
             // Only branches before the Shutdown call count; both must target the final Ret so that
             // a null App or a denied quit skips Shutdown and Destroy.
-            var exits = quitBody.Take(shutdown).Where(instruction => instruction.OpCode == OpCodes.Brfalse_S).ToArray();
+            var exits = quitBody.Take(shutdownIndex).Where(instruction => instruction.OpCode == OpCodes.Brfalse_S).ToArray();
             Check(exits.Length == 2 && exits.All(instruction => instruction.Operand == quitBody.Last()),
                 "null and denied-quit branches bypass both shutdown and destroy");
-            Check(quitBody.Take(shutdown).Any(instruction =>
+            Check(quitBody.Take(shutdownIndex).Any(instruction =>
                 instruction.Operand is MethodReference method &&
                 method.FullName == "System.Boolean TH20.App::ShouldQuitNow()"), "native quit decision executes before shutdown");
             // The patched module gets a new MVID, distinct from the unpatched one, and the patch
-            // reports it back through gameIdentity.
-            Check(after.Mvid == gameIdentity && gameIdentity != Program.OriginalMvid, "patched MVID is written");
-            Check(companionIdentity == new Guid("72626145-036e-4ab2-97c0-cfa23829d1b1"), "companion identity retained");
+            // reports it back through patchedMvid.
+            Check(after.Mvid == patchedMvid && patchedMvid != Program.OriginalMvid, "patched MVID is written");
+            Check(companionMvid == new Guid("72626145-036e-4ab2-97c0-cfa23829d1b1"), "companion identity retained");
         }
 
-        var repeat = Program.Patch(original, companion, out var second, out var _);
+        var repeat = Program.Patch(original, companion, out var repeatMvid, out _);
         // Patching the same inputs twice must give the same MVID and the same hash, so the output
         // is deterministic and can be checked by hash.
-        Check(second == gameIdentity && Program.Hash(patched) == Program.Hash(repeat), "identical package produces identical patch bytes");
+        Check(repeatMvid == patchedMvid && Program.Hash(patched) == Program.Hash(repeat), "identical package produces identical patch bytes");
         // A patched assembly fed back in must be refused and not hooked a second time.
         Throws(() => Program.Patch(patched, companion, out _, out _), "double patch refused");
         // Passing the game assembly as the companion fails because it has no OffsetHospital.Mod
@@ -116,7 +116,7 @@ internal static class SelfTests
 
         // A random name in the shared temp folder keeps parallel or leftover runs from colliding.
         // The finally block removes the file even when an assertion throws.
-        var root = Path.GetTempPath(); var temporary = Path.Combine(root, "offset-installer-test-" + Guid.NewGuid().ToString("N"));
+        var temporary = Path.Combine(Path.GetTempPath(), "offset-installer-test-" + Guid.NewGuid().ToString("N"));
         try
         {
             File.WriteAllBytes(temporary, [1, 2, 3]);
@@ -290,12 +290,12 @@ internal static class SelfTests
         var destroy = new MethodDefinition("Destroy", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.NewSlot, module.TypeSystem.Void);
         mustCall.Methods.Add(destroy); destroy.Body.Instructions.Add(Instruction.Create(OpCodes.Ret));
         var app = new TypeDefinition("TH20", "App", TypeAttributes.Public, mustCall); module.Types.Add(app);
-        var app_ShouldQuit = new MethodDefinition("ShouldQuitNow", MethodAttributes.Public | MethodAttributes.Virtual, module.TypeSystem.Boolean);
-        app.Methods.Add(app_ShouldQuit);
-        app_ShouldQuit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldc_I4_1));
-        app_ShouldQuit.Body.Instructions.Add(Instruction.Create(OpCodes.Ret));
-        var app_Destroy = new MethodDefinition("Destroy", MethodAttributes.Public | MethodAttributes.Virtual, module.TypeSystem.Void);
-        app.Methods.Add(app_Destroy); app_Destroy.Body.Instructions.Add(Instruction.Create(OpCodes.Ret));
+        var shouldQuitNow = new MethodDefinition("ShouldQuitNow", MethodAttributes.Public | MethodAttributes.Virtual, module.TypeSystem.Boolean);
+        app.Methods.Add(shouldQuitNow);
+        shouldQuitNow.Body.Instructions.Add(Instruction.Create(OpCodes.Ldc_I4_1));
+        shouldQuitNow.Body.Instructions.Add(Instruction.Create(OpCodes.Ret));
+        var appDestroy = new MethodDefinition("Destroy", MethodAttributes.Public | MethodAttributes.Virtual, module.TypeSystem.Void);
+        app.Methods.Add(appDestroy); appDestroy.Body.Instructions.Add(Instruction.Create(OpCodes.Ret));
         if (companion)
         {
             var mod = new TypeDefinition("OffsetHospital", "Mod", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed, module.TypeSystem.Object);
@@ -321,7 +321,7 @@ internal static class SelfTests
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Brfalse_S, quitReturn));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldarg_0));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldfld, field));
-            quit.Body.Instructions.Add(Instruction.Create(OpCodes.Callvirt, app_ShouldQuit));
+            quit.Body.Instructions.Add(Instruction.Create(OpCodes.Callvirt, shouldQuitNow));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Brfalse_S, quitReturn));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldarg_0));
             quit.Body.Instructions.Add(Instruction.Create(OpCodes.Ldfld, field));
